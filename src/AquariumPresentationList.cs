@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Imaging.SQL.Tables;
 
 namespace Imaging.SQL
 {

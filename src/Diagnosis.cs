@@ -107,9 +107,10 @@ namespace Imaging.SQL
                 lDiagnosesList.DiagnosisID = _id;
                 if (lDiagnosesList.Load())
                 {
-                    if (lDiagnosesList.Diagnoses.Count == 1)
+                    // "All" comes first, so one match makes two entries and sits at index 1.
+                    if (lDiagnosesList.Diagnoses.Count == 2)
                     {
-                        return lDiagnosesList.Update(0, this);
+                        return lDiagnosesList.Update(1, this);
                     }
                 }
             }
@@ -140,9 +141,10 @@ namespace Imaging.SQL
                     lDiagnosesList.DiagnosisID = _id;
                     if (lDiagnosesList.Load())
                     {
-                        if (lDiagnosesList.Diagnoses.Count == 1)
+                        // "All" comes first, so one match makes two entries and sits at index 1.
+                        if (lDiagnosesList.Diagnoses.Count == 2)
                         {
-                            return lDiagnosesList.Delete(0);
+                            return lDiagnosesList.Delete(1);
                         }
                     }
                 }

@@ -82,9 +82,10 @@ namespace Imaging.SQL
                 lTreatmentsList.TreatmentID = _id;
                 if (lTreatmentsList.Load())
                 {
-                    if (lTreatmentsList.Treatments.Count == 1)
+                    // "All" comes first, so one match makes two entries and sits at index 1.
+                    if (lTreatmentsList.Treatments.Count == 2)
                     {
-                        return lTreatmentsList.Update(0, this);
+                        return lTreatmentsList.Update(1, this);
                     }
                 }
             }
@@ -115,9 +116,10 @@ namespace Imaging.SQL
                     lTreatmentList.TreatmentID = _id;
                     if (lTreatmentList.Load())
                     {
-                        if (lTreatmentList.Treatments.Count == 1)
+                        // "All" comes first, so one match makes two entries and sits at index 1.
+                        if (lTreatmentList.Treatments.Count == 2)
                         {
-                            return lTreatmentList.Delete(0);
+                            return lTreatmentList.Delete(1);
                         }
                     }
                 }

@@ -169,17 +169,20 @@ namespace Imaging.SQL
 
         public static int GetPatientSharesIndex()
         {
-            return -1;
+            return (int)LIBRARY_ID.LIB_SHAREDMEDIA;
         }
 
         public static string GetLibraryName(int index)
         {
+            string name;
+            if (strLibraries.TryGetValue((LIBRARY_ID)index, out name))
+                return name;
             return "";
         }
 
         public static String GetRecentlyPlayedLibraryName()
         {
-            return "";
+            return GetLibraryName((int)LIBRARY_ID.LIB_RECENTLYPLAYED);
         }
 
         /// <summary>
@@ -199,10 +202,46 @@ namespace Imaging.SQL
             }
         }
 
+        /// <summary>
+        /// The presentation condition of each library that selects on AquariumPresentation.
+        /// </summary>
+        private static Dictionary<LIBRARY_ID, string> libraryConditions = new Dictionary<LIBRARY_ID, string>()
+        {
+         {LIBRARY_ID.LIB_ALLDOLPHINMEDIA, "presExternal = 0"},
+         {LIBRARY_ID.LIB_ORTHO, "presOrthoOnly = 1"},
+         {LIBRARY_ID.LIB_SURGERY, "presSurgeryOnly = 1"},
+         {LIBRARY_ID.LIB_PEDO, "presPedoOnly = 1"},
+         {LIBRARY_ID.LIB_MANUFACTURER, "presManufacturer = 1"},
+         {LIBRARY_ID.LIB_CUSTOM, "presExternal = 1 AND presManufacturer = 0"},
+         {LIBRARY_ID.LIB_EVERYTHING, "1 = 1"},
+         {LIBRARY_ID.LIB_FAVORITES, "presIsFavorite = 1"},
+         {LIBRARY_ID.LIB_HIDDEN, "presHidden = 1"},
+         {LIBRARY_ID.LIB_RECENTLYADDED, "presDateAdded >= DATEADD(day, -30, GETDATE())"}
+        };
+
+        /// <summary>
+        /// False for a stored playlist. For a built-in library the query selects its presentation
+        /// IDs and ends in a WHERE condition, so callers can append "AND ...". Recently Played
+        /// gives "" when loadingPresentations, as the caller writes its own log SELECT after it.
+        /// </summary>
         public static bool GetLibraryScript(string name, bool loadingPresentations, out string query)
         {
             query = "";
-            return false;
+            int index = GetLibraryIndex(name);
+            if (index < 0)
+                return false;
+
+            if (index == (int)LIBRARY_ID.LIB_RECENTLYPLAYED)
+            {
+                if (!loadingPresentations)
+                    query = "SELECT presID FROM AquariumPresentation WHERE presID IN (SELECT dlOldID FROM DatabaseLog WHERE ltCode IN ('AQPLAY','AQFINISH'))";
+            }
+            else if (index == (int)LIBRARY_ID.LIB_SHAREDMEDIA)
+                query = "SELECT presID FROM AquariumShares WHERE patID = " + sql.sqlGUID(Presentation.PatientGUID);
+            else
+                query = "SELECT presID FROM AquariumPresentation WHERE " + libraryConditions[(LIBRARY_ID)index];
+
+            return true;
         }
 
         public static bool IsLibrary(string playlistID)
@@ -218,26 +257,26 @@ namespace Imaging.SQL
 
         public static bool IsEverythingLibrary(string playlistID)
         {
-            return false;
+            return (playlistID == GetLibraryName((int)LIBRARY_ID.LIB_EVERYTHING));
         }
 
         public static bool IsHiddenLibrary(string playlistID)
         {
-            return false;
+            return (playlistID == GetLibraryName((int)LIBRARY_ID.LIB_HIDDEN));
         }
 
         public static bool IsFavoritesLibrary(string playlistID)
         {
-            return false;
+            return (playlistID == GetLibraryName((int)LIBRARY_ID.LIB_FAVORITES));
         }
         public static bool IsRecentlyPlayedLibrary(string playlistID)
         {
-            return false;
+            return (playlistID == GetLibraryName((int)LIBRARY_ID.LIB_RECENTLYPLAYED));
         }
 
         public static bool IsAllDolphinMediaLibrary(string playlistID)
         {
-            return false;
+            return (playlistID == GetLibraryName((int)LIBRARY_ID.LIB_ALLDOLPHINMEDIA));
         }
 
         public static bool IsPatientSharesLibrary(string playlistID)
