@@ -24,6 +24,7 @@ namespace SqlServerStandIn
         public Session(TcpClient client, string connectionString)
         {
             _client = client;
+            _client.NoDelay = true;
             _stream = client.GetStream();
             _db = Open(connectionString);
         }
@@ -118,9 +119,11 @@ namespace SqlServerStandIn
             {
                 int chunk = Math.Min(_packetSize - 8, data.Length - offset);
                 bool last = offset + chunk >= data.Length;
+                byte[] packetData = new byte[chunk + 8];
                 byte[] header = { Reply, (byte)(last ? 1 : 0), (byte)((chunk + 8) >> 8), (byte)(chunk + 8), 0, 0, (byte)packet++, 0 };
-                _stream.Write(header, 0, 8);
-                _stream.Write(data, offset, chunk);
+                header.CopyTo(packetData, 0);
+                Array.Copy(data, offset, packetData, 8, chunk);
+                _stream.Write(packetData, 0, packetData.Length);
                 offset += chunk;
             } while (offset < data.Length);
             _stream.Flush();
