@@ -72,6 +72,10 @@ namespace SqlServerStandIn
             catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException)
             {
             }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("connection closed: " + e.Message);
+            }
             finally
             {
                 _db.Dispose();

@@ -62,6 +62,7 @@ namespace Imaging.SQL.Tests
         {
             _server.Kill();
             _server.WaitForExit();
+            Directory.Delete(Folder, true);
         }
     }
 
