@@ -1,5 +1,5 @@
 // The T-SQL that Imaging.SQL sends, carried over to SQLite: N'..' literals, SELECT TOP n,
-// CAST(x AS uniqueidentifier), DATEADD(unit, n, date), date literals without leading zeros, and
+// CAST(x AS uniqueidentifier), DATEADD(day, n, date), date literals without leading zeros, and
 // the batches "DECLARE @X ... SET @X = ... IF ... BEGIN ... END" run statement by statement.
 using System;
 using System.Collections.Generic;
@@ -28,18 +28,14 @@ namespace SqlServerStandIn
             return date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// DATEADD in days, the one unit the library uses.
+        /// </summary>
         public static string DateAdd(string unit, long n, string date)
         {
-            DateTime d = DateTime.Parse(date, CultureInfo.InvariantCulture);
-            switch (unit.ToLowerInvariant())
-            {
-                case "year": case "yy": case "yyyy": return FormatDate(d.AddYears((int)n));
-                case "month": case "mm": case "m": return FormatDate(d.AddMonths((int)n));
-                case "hour": case "hh": return FormatDate(d.AddHours(n));
-                case "minute": case "mi": case "n": return FormatDate(d.AddMinutes(n));
-                case "second": case "ss": case "s": return FormatDate(d.AddSeconds(n));
-                default: return FormatDate(d.AddDays(n));
-            }
+            if (unit.ToLowerInvariant() != "day")
+                throw new FormatException("DATEADD unit " + unit + " is not served");
+            return FormatDate(DateTime.Parse(date, CultureInfo.InvariantCulture).AddDays(n));
         }
 
         /// <summary>

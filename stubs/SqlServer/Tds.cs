@@ -92,8 +92,8 @@ namespace SqlServerStandIn
         public string Chars(int n) { return Encoding.Unicode.GetString(Bytes(n * 2)); }
 
         /// <summary>
-        /// A parameter's TYPE_INFO and value, as the value SQLite is given: integers as long, GUIDs
-        /// and dates as text, decimals as double.
+        /// A parameter's TYPE_INFO and value, as the value SQLite is given: GUIDs as text, decimals
+        /// as double. The types are those the library sends.
         /// </summary>
         public object TypedValue()
         {
@@ -101,7 +101,6 @@ namespace SqlServerStandIn
             switch (type)
             {
                 case 0x26: // INTN
-                case 0x68: // BITN
                 {
                     Byte();
                     int len = Byte();
@@ -115,28 +114,7 @@ namespace SqlServerStandIn
                     int len = Byte();
                     return len == 0 ? (object)DBNull.Value : new Guid(Bytes(16)).ToString();
                 }
-                case 0x6D: // FLTN
-                {
-                    Byte();
-                    int len = Byte();
-                    if (len == 0) return DBNull.Value;
-                    byte[] b = Bytes(len);
-                    return len == 4 ? BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0);
-                }
-                case 0x6F: // DATETIMEN
-                {
-                    Byte();
-                    int len = Byte();
-                    if (len == 0) return DBNull.Value;
-                    DateTime day = new DateTime(1900, 1, 1);
-                    if (len == 4)
-                        return TSql.FormatDate(day.AddDays(UShort()).AddMinutes(UShort()));
-                    int days = Int();
-                    uint ticks = (uint)Int();
-                    return TSql.FormatDate(day.AddDays(days).AddMilliseconds(Math.Round(ticks / 0.3)));
-                }
                 case 0x6A: // DECIMALN
-                case 0x6C: // NUMERICN
                 {
                     Byte();
                     Byte();
@@ -149,22 +127,11 @@ namespace SqlServerStandIn
                     return sign == 1 ? value : -value;
                 }
                 case 0xE7: // NVARCHAR
-                case 0xEF: // NCHAR
-                case 0xA7: // BIGVARCHAR
-                case 0xAF: // BIGCHAR
                 {
                     int max = UShort();
                     Bytes(5);
                     byte[] b = max == 0xFFFF ? Plp() : Short();
-                    if (b == null) return DBNull.Value;
-                    return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
-                }
-                case 0xA5: // BIGVARBINARY
-                case 0xAD: // BIGBINARY
-                {
-                    int max = UShort();
-                    byte[] b = max == 0xFFFF ? Plp() : Short();
-                    return b == null ? (object)DBNull.Value : b;
+                    return b == null ? (object)DBNull.Value : Encoding.Unicode.GetString(b);
                 }
                 default:
                     throw new InvalidDataException("parameter type 0x" + type.ToString("X2") + " is not served");
@@ -194,7 +161,7 @@ namespace SqlServerStandIn
     /// </summary>
     public class ColumnType
     {
-        enum Kind { Integer, Float, Decimal, Guid, DateTime, Bit, Text, TextMax }
+        enum Kind { Integer, Float, Decimal, Guid, DateTime, Text, TextMax }
 
         Kind _kind;
         int _size, _precision, _scale;
@@ -215,10 +182,8 @@ namespace SqlServerStandIn
                 }
             }
             else if (d == "tinyint") { t._kind = Kind.Integer; t._size = 1; }
-            else if (d == "smallint") { t._kind = Kind.Integer; t._size = 2; }
             else if (d == "int") { t._kind = Kind.Integer; t._size = 4; }
             else if (d == "bigint") { t._kind = Kind.Integer; t._size = 8; }
-            else if (d == "bit") { t._kind = Kind.Bit; t._size = 1; }
             else if (d == "float" || d == "real") { t._kind = Kind.Float; t._size = 8; }
             else if (d == "uniqueidentifier") { t._kind = Kind.Guid; t._size = 16; }
             else if (d == "datetime") { t._kind = Kind.DateTime; t._size = 8; }
@@ -247,7 +212,6 @@ namespace SqlServerStandIn
             switch (_kind)
             {
                 case Kind.Integer: w.Byte(0x26); w.Byte(_size); break;
-                case Kind.Bit: w.Byte(0x68); w.Byte(1); break;
                 case Kind.Float: w.Byte(0x6D); w.Byte(8); break;
                 case Kind.Guid: w.Byte(0x24); w.Byte(16); break;
                 case Kind.DateTime: w.Byte(0x6F); w.Byte(8); break;
@@ -286,7 +250,6 @@ namespace SqlServerStandIn
             switch (_kind)
             {
                 case Kind.Integer:
-                case Kind.Bit:
                     byte[] b = BitConverter.GetBytes(Convert.ToInt64(value, CultureInfo.InvariantCulture));
                     w.Bytes(b.AsSpan(0, _size).ToArray());
                     break;
