@@ -115,6 +115,7 @@ namespace SqlServerStandIn
                     return len == 0 ? (object)DBNull.Value : new Guid(Bytes(16)).ToString();
                 }
                 case 0x6A: // DECIMALN
+                case 0x6C: // NUMERICN, as SqlClient sends a decimal
                 {
                     Byte();
                     Byte();
