@@ -27,8 +27,8 @@ namespace Imaging.SQL
             dbQueryParameters parameters = new dbQueryParameters();
             parameters.Add("@code", SqlDbType.NVarChar, code);
             parameters.Add("@amount", SqlDbType.Decimal, (decimal)amount);
-            parameters.Add("@patID", SqlDbType.UniqueIdentifier, string.IsNullOrEmpty(patid) ? (object)DBNull.Value : new Guid(patid));
-            parameters.Add("@empID", SqlDbType.UniqueIdentifier, string.IsNullOrEmpty(empid) ? (object)DBNull.Value : new Guid(empid));
+            parameters.AddGuid("@patID", patid);
+            parameters.AddGuid("@empID", empid);
             parameters.Add("@presID", SqlDbType.NVarChar, presID);
             parameters.Add("@compName", SqlDbType.NVarChar, DolphinSettings.ComputerName);
             parameters.Add("@version", SqlDbType.NVarChar, typeof(DatabaseLog).Assembly.GetName().Version.ToString());

@@ -44,9 +44,23 @@ namespace Imaging.SQL
         }
 
         public dbAquariumPlaylistItem(dbAquariumPlaylistItem copy)
-            : this(copy.ID, copy.PlaylistID, copy.Description, copy.Keywords, copy.Index, copy.PresentationID,
-                   copy.Filename, copy.LangID, copy.IsEdited, copy.EditStart, copy.EditEnd)
         {
+            CopyFrom(copy);
+        }
+
+        private void CopyFrom(dbAquariumPlaylistItem row)
+        {
+            ID = row.ID;
+            PlaylistID = row.PlaylistID;
+            Description = row.Description;
+            Keywords = row.Keywords;
+            Index = row.Index;
+            PresentationID = row.PresentationID;
+            Filename = row.Filename;
+            LangID = row.LangID;
+            IsEdited = row.IsEdited;
+            EditStart = row.EditStart;
+            EditEnd = row.EditEnd;
         }
 
         /// <summary>
@@ -60,24 +74,8 @@ namespace Imaging.SQL
             if (items.Rows.Count != 1)
                 return false;
 
-            dbAquariumPlaylistItem row = items.Rows[0];
-            ID = row.ID;
-            PlaylistID = row.PlaylistID;
-            Description = row.Description;
-            Keywords = row.Keywords;
-            Index = row.Index;
-            PresentationID = row.PresentationID;
-            Filename = row.Filename;
-            LangID = row.LangID;
-            IsEdited = row.IsEdited;
-            EditStart = row.EditStart;
-            EditEnd = row.EditEnd;
+            CopyFrom(items.Rows[0]);
             return true;
-        }
-
-        private static object GuidOrNull(string guid)
-        {
-            return string.IsNullOrEmpty(guid) ? (object)DBNull.Value : new Guid(guid);
         }
 
         /// <summary>
@@ -92,17 +90,17 @@ namespace Imaging.SQL
                            " WHERE plitemID = @plitemID";
 
             dbQueryParameters parameters = new dbQueryParameters();
-            parameters.Add("@playlistID", SqlDbType.UniqueIdentifier, GuidOrNull(PlaylistID));
+            parameters.AddGuid("@playlistID", PlaylistID);
             parameters.Add("@description", SqlDbType.NVarChar, Description);
             parameters.Add("@keywords", SqlDbType.NVarChar, Keywords);
             parameters.Add("@index", SqlDbType.Int, Index);
-            parameters.Add("@presID", SqlDbType.UniqueIdentifier, GuidOrNull(PresentationID));
+            parameters.AddGuid("@presID", PresentationID);
             parameters.Add("@filename", SqlDbType.NVarChar, Filename);
-            parameters.Add("@langID", SqlDbType.UniqueIdentifier, GuidOrNull(LangID));
+            parameters.AddGuid("@langID", LangID);
             parameters.Add("@isEdited", SqlDbType.TinyInt, IsEdited ? 1 : 0);
             parameters.Add("@editStart", SqlDbType.BigInt, EditStart);
             parameters.Add("@editEnd", SqlDbType.BigInt, EditEnd);
-            parameters.Add("@plitemID", SqlDbType.UniqueIdentifier, GuidOrNull(ID));
+            parameters.AddGuid("@plitemID", ID);
 
             return sql.ExecuteCommand(query, parameters) > 0;
         }

@@ -9,7 +9,7 @@ namespace Imaging.SQL
     /// </summary>
     public class dbPatient : Patient
     {
-        private static dbConnection sql = new dbConnection();
+        internal static dbConnection sql = new dbConnection();
 
         private const string Columns = "SELECT patID, patOtherID, patFirstName, patLastName, patPhone1, patPhone2, patNotes, patBirthdate, patGender, patNorm FROM Patients ";
 
@@ -65,8 +65,6 @@ namespace Imaging.SQL
 
     public class dbTimepoints : Timepoints
     {
-        private static dbConnection sql = new dbConnection();
-
         /// <summary>
         /// Matches by TPCode, as the file-based timepoints do.
         /// </summary>
@@ -81,7 +79,7 @@ namespace Imaging.SQL
         public override void Load(string where)
         {
             Clear();
-            DataTableReader reader = sql.OpenRecordset("SELECT tpID, tpCode, tpDescription, tpDate FROM Timepoints " + where + " ORDER BY tpDate", false);
+            DataTableReader reader = dbPatient.sql.OpenRecordset("SELECT tpID, tpCode, tpDescription, tpDate FROM Timepoints " + where + " ORDER BY tpDate", false);
             if (reader == null)
                 return;
             while (reader.Read())
@@ -96,7 +94,6 @@ namespace Imaging.SQL
 
     public class dbTimepoint : Timepoint
     {
-        private static dbConnection sql = new dbConnection();
         private Guid _tpid;
 
         public dbTimepoint(Guid id, string code, string description, DateTime date)
@@ -111,18 +108,16 @@ namespace Imaging.SQL
         public override void LoadImages()
         {
             _images = new dbTimepointImages();
-            _images.Load("WHERE tpID = " + sql.sqlGUID(_tpid));
+            _images.Load("WHERE tpID = " + dbPatient.sql.sqlGUID(_tpid));
         }
     }
 
     public class dbPhones : Phones
     {
-        private static dbConnection sql = new dbConnection();
-
         public override void Load(string where)
         {
             Clear();
-            DataTableReader reader = sql.OpenRecordset("SELECT phoneID, phoneType, phoneNumber, phoneIndex FROM Phones " + where + " ORDER BY phoneIndex", false);
+            DataTableReader reader = dbPatient.sql.OpenRecordset("SELECT phoneID, phoneType, phoneNumber, phoneIndex FROM Phones " + where + " ORDER BY phoneIndex", false);
             if (reader == null)
                 return;
             while (reader.Read())

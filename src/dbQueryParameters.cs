@@ -29,5 +29,13 @@ namespace Imaging.SQL
         {
             Add(new dbQueryParameter(parameter, type, value));
         }
+
+        /// <summary>
+        /// A GUID given as text; an empty one is sent as NULL.
+        /// </summary>
+        public void AddGuid(string parameter, string guid)
+        {
+            Add(parameter, SqlDbType.UniqueIdentifier, string.IsNullOrEmpty(guid) ? (object)null : new System.Guid(guid));
+        }
     }
 }
