@@ -221,7 +221,8 @@ namespace Imaging.SQL
 
         /// <summary>
         /// False for a stored playlist. For a built-in library the query selects its presentation
-        /// IDs and ends in a WHERE condition, so callers can append "AND ...". Recently Played
+        /// IDs and ends in a WHERE condition, so callers can append "AND ...". All but Hidden and
+        /// Everything leave out hidden and patient-image presentations. Recently Played
         /// gives "" when loadingPresentations, as the caller writes its own log SELECT after it.
         /// </summary>
         public static bool GetLibraryScript(string name, bool loadingPresentations, out string query)
@@ -239,7 +240,11 @@ namespace Imaging.SQL
             else if (index == (int)LIBRARY_ID.LIB_SHAREDMEDIA)
                 query = "SELECT presID FROM AquariumShares WHERE patID = " + sql.sqlGUID(Presentation.PatientGUID);
             else
+            {
                 query = "SELECT presID FROM AquariumPresentation WHERE " + libraryConditions[(LIBRARY_ID)index];
+                if (index != (int)LIBRARY_ID.LIB_HIDDEN && index != (int)LIBRARY_ID.LIB_EVERYTHING)
+                    query += " AND presHidden <> 1 AND presDolphinImage <> 1";
+            }
 
             return true;
         }

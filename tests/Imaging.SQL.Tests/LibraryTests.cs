@@ -48,7 +48,8 @@ namespace Imaging.SQL.Tests
             Internal("Old", ", presDateAdded = '2020-1-1 08:00:00'");
             Seed.SetPres(Seed.Pres("Maker"), "presManufacturer = 1");
             Seed.SetPres(Seed.Pres("Custom"), "presIsFavorite = 1");
-            Seed.SetPres(Seed.Pres("Hidden"), "presHidden = 1");
+            Seed.SetPres(Seed.Pres("Hidden"), "presHidden = 1, presIsFavorite = 1");
+            Internal("Image", ", presDolphinImage = 1, presPedoOnly = 1");
 
             string[][] expected =
             {
@@ -57,11 +58,11 @@ namespace Imaging.SQL.Tests
                 new[] { "Surgery" },
                 new[] { "Pedo" },
                 new[] { "Maker" },
-                new[] { "Custom", "Hidden" },
-                new[] { "Custom", "Hidden", "Internal", "Maker", "Old", "Ortho", "Pedo", "Surgery" },
+                new[] { "Custom" },
+                new[] { "Custom", "Hidden", "Image", "Internal", "Maker", "Old", "Ortho", "Pedo", "Surgery" },
                 new[] { "Custom" },
                 new[] { "Hidden" },
-                new[] { "Custom", "Hidden", "Internal", "Maker", "Ortho", "Pedo", "Surgery" }
+                new[] { "Custom", "Internal", "Maker", "Ortho", "Pedo", "Surgery" }
             };
             for (int lib = 0; lib < expected.Length; lib++)
                 Assert.Equal(expected[lib], Library(Lib(lib)));
@@ -185,7 +186,8 @@ namespace Imaging.SQL.Tests
         [Fact]
         public void CountsOfLibrariesAndTheirItems()
         {
-            Seed.SetPres(Seed.Pres("Hidden"), "presHidden = 1");
+            Seed.SetPres(Seed.Pres("Hidden"), "presHidden = 1, presIsFavorite = 1");
+            Internal("Image", ", presDolphinImage = 1, presPedoOnly = 1");
             string playlist = Seed.Playlist("Visit");
             Seed.Item(playlist, Seed.Pres("Brackets"), 0);
             Seed.Item(playlist, Seed.Pres("Elastics"), 1);
