@@ -433,6 +433,8 @@ namespace Imaging.SQL
                     whereContent = "AP.presHidden <> 1 AND AP.presDolphinImage <> 1" + (this.IsSurgeryOnly ? " AND (AP.presSurgeryOnly = 1 OR AP.presExternal <> 0) " : "");
                 else if (this.IsSurgeryOnly)
                     whereContent = "(AP.presSurgeryOnly = 1 OR AP.presExternal <> 0)";
+                else
+                    whereContent = "1=1"; // a base for the filters below, which begin with " AND "
             }
 
             // A single quote is doubled so the value can sit inside an N'...' literal. For
@@ -489,12 +491,12 @@ namespace Imaging.SQL
             // Now create the complete query for execution...
             sqlSelect += fromContent;
             sqlSelect += joinContent;
-            // A caller's whereClause already contains WHERE, so the generated conditions are
-            // wrapped in parentheses and ANDed to it. This keeps OR clauses in whereClause from
-            // binding loosely.
+            // A caller's whereClause already contains WHERE. Its condition and the generated
+            // conditions are each wrapped in parentheses and ANDed, so OR clauses in whereClause
+            // do not bind loosely.
             if (whereClause != "")
             {
-                sqlSelect += " " + whereClause;
+                sqlSelect += " WHERE (" + whereClause.Substring("WHERE".Length) + ")";
                 if (whereContent != "")
                     sqlSelect += " AND (" + whereContent + ")";
             }
@@ -619,8 +621,7 @@ namespace Imaging.SQL
                             plitemKeywords = recordset.IsDBNull(36) ? "" : recordset.GetString(36);
                             if (plitemKeywords.Length == 0 || plitemKeywords == GetDBStringValue(37, selectingLOG, selectingPLI, recordset))
                             {
-                                if (plitemKeywords.Length == 0)
-                                    plitemKeywords = keywords;
+                                plitemKeywords = keywords;
                                 if (plitemKeywords.Length == 0)
                                     plitemKeywords = GetDBStringValue(37, selectingLOG, selectingPLI, recordset);
                             }

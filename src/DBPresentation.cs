@@ -628,9 +628,8 @@ namespace Imaging.SQL
         }
 
         /// <summary>
-        /// Copies through the resolving getters, so stored paths become full paths. HasCaption and
-        /// DateAdded are not copied. Reading Diagnoses and Treatments queries the database by
-        /// prescopy's ID.
+        /// Copies through the resolving getters, so stored paths become full paths. Reading
+        /// Diagnoses and Treatments queries the database by prescopy's ID.
         /// </summary>
         public void Copy(DBPresentation prescopy)
         {
@@ -650,12 +649,14 @@ namespace Imaging.SQL
             IsDolphinImage = prescopy.IsDolphinImage;
             DolImageTypeNum = prescopy.DolImageTypeNum;
             HasSound = prescopy.HasSound;
+            HasCaption = prescopy.HasCaption;
             Duration = prescopy.Duration;
             IsEdited = prescopy.IsEdited;
             EditStart = prescopy.EditStart;
             EditEnd = prescopy.EditEnd;
             IsFavorite = prescopy.IsFavorite;
             LangID = prescopy.LangID;
+            DateAdded = prescopy.DateAdded;
 
             workingFolder = prescopy.workingFolder;
 
@@ -715,9 +716,9 @@ namespace Imaging.SQL
 
         private void LoadDiagnosis()
         {
-            // Clearing first does not keep the old list object; it is replaced by the newly loaded
-            // list.
-            _diags.Clear();
+            // A new list, so a list that a caller or a copy still holds is not emptied; it is
+            // replaced by the newly loaded list.
+            _diags = new List<Diagnosis>();
 
             AquariumDiagnosisList tempDiag = new AquariumDiagnosisList();
             tempDiag.PresentationID = _id;
@@ -728,7 +729,7 @@ namespace Imaging.SQL
 
         private void LoadTreatments()
         {
-            _treats.Clear();
+            _treats = new List<Treatment>();
 
             AquariumTreatmentList tempTreat = new AquariumTreatmentList();
             tempTreat.PresentationID = _id;

@@ -123,6 +123,9 @@ namespace Imaging.SQL.Tests
             Seed.SetPres(intro, "presExternal = 0, presMovieFile = 'intro.daq'");
             string own = Seed.Pres("Own");
             Seed.SetPres(own, "presMovieFile = 'own.mp4'");
+            Seed.SetPres(Seed.Pres("Old own"), "presMovieFile = 'own.mp4', presHidden = 1");
+            Seed.SetPres(intro, "presHasCaption = 1");
+            Seed.DiagPres(Seed.Diag("Crowding"), intro);
 
             AquariumPresentationList list = new AquariumPresentationList();
             Assert.True(list.LoadByFilename("own.mp4"));
@@ -131,6 +134,9 @@ namespace Imaging.SQL.Tests
             Assert.Empty(list.Presentations);
             Assert.True(list.LoadInternalMedia());
             Assert.Equal(new[] { "Intro" }, Seed.Names(list.Presentations));
+            AquariumPresentationList filtered = new AquariumPresentationList { ShowHidden = true, DiagnosisFilter = "Crowding" };
+            Assert.True(filtered.LoadInternalMedia());
+            Assert.Equal(new[] { "Intro" }, Seed.Names(filtered.Presentations));
 
             DBPresentation byName = new DBPresentation { Name = "Intro" };
             Assert.True(byName.LoadByInternalName());
@@ -141,6 +147,8 @@ namespace Imaging.SQL.Tests
             Presentation byID = new Presentation();
             Assert.True(byID.Load(new Guid(intro)));
             Assert.Equal("Intro", byID.Name);
+            Assert.True(byID.HasCaption);
+            Assert.Equal(DateTime.Today, byID.DateAdded.Date);
             Assert.False(new Presentation().Load(Guid.NewGuid()));
         }
 
