@@ -88,7 +88,7 @@ namespace Imaging.SQL
             if (s == null)
                 return "NULL";
 
-            if (s.StartsWith("'") && s.EndsWith("'"))
+            if (s.Length > 1 && s.StartsWith("'") && s.EndsWith("'"))
             {
                 s = s.Remove(s.Length - 1, 1);
                 s = s.Remove(0, 1);
@@ -174,14 +174,14 @@ namespace Imaging.SQL
                                     "Initial Catalog=" + dolphinDefaultInitialCatalog + ";" +
                                     "Connect Timeout=" + connectionTimeoutOverride + ";" +
                                     "UID=" + sec_date + ";" +
-                                    "PWD=" + days + ";" + additionalConnectionString;
+                                    "PWD=" + days + ";";
             else
                 connectionString = connectionString.Replace("{server}", server)
                         .Replace("{database}", dolphinDefaultInitialCatalog)
                         .Replace("{userid}", sec_date).
                         Replace("{password}", days);
 
-            // AddlConnString is appended a second time, so in the default format it ends up twice.
+            // AddlConnString is appended once, in either format.
             connectionString += additionalConnectionString;
 
             return connectionString;
@@ -214,12 +214,11 @@ namespace Imaging.SQL
                 ds = new DataSet();
                 cmd.Fill(ds);
 
+                // Fill has read every result set, and the reader starts at the first table, as a
+                // cache hit does.
                 if (ds.Tables != null && ds.Tables.Count > 0)
                 {
                     r = ds.CreateDataReader();
-
-                    //result set starts out as a stream going into the first table.  Add NextResult() until all data is read in
-                    while (r.NextResult()) ;               
                 }
 
 

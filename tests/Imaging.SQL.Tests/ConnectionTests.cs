@@ -35,6 +35,7 @@ namespace Imaging.SQL.Tests
             new dbConnection().ExecuteCommand("INSERT INTO ApplicationOptions (aoID, aoKey, aoValue) VALUES (NEWID(), 'cache3', 'cache')");
             dbConnection.ClearCache();
             Assert.Equal(3, Count(Db.Sql.OpenRecordset(query, true)));
+            Assert.Equal(3, Count(Db.Sql.OpenRecordset(query + "; SELECT COUNT(*) FROM ApplicationOptions", false)));
         }
 
         [Fact]
@@ -67,7 +68,26 @@ namespace Imaging.SQL.Tests
             AddOption("quote", "O'Hara");
             Assert.Equal("O'Hara", Db.Scalar("SELECT aoValue FROM ApplicationOptions WHERE aoKey = 'quote'"));
             Assert.Equal("'O''Hara'", Db.Sql.sqlString("'O'Hara'"));
+            Assert.Equal("''''", Db.Sql.sqlString("'"));
             Assert.Equal("NULL", Db.Sql.sqlGUID(Guid.Empty));
+        }
+
+        [Fact]
+        public void WithoutOverrideTheConnectionTakesAddlConnStringOnce()
+        {
+            string over = new IniClass("dolphin.ini").IniReadValue("Environment", "OverrideConnectionString", "");
+            Assert.Equal("DolphinTest", DolphinSettings.SQLInitialCatalog);
+            Db.Set("Environment", "OverrideConnectionString", null);
+            Db.Set("Environment", "AddlConnString", "Max Pool Size=10");
+            try
+            {
+                Assert.IsType<int>(Db.Scalar("SELECT COUNT(*) FROM ApplicationOptions"));
+            }
+            finally
+            {
+                Db.Set("Environment", "OverrideConnectionString", over);
+                Db.Set("Environment", "AddlConnString", null);
+            }
         }
 
         [Fact]
