@@ -119,7 +119,7 @@ namespace Imaging.SQL
         if (reader != null && reader.Read())
           capt.ID = reader.GetGuid(0).ToString();
 
-        int status = reader.IsDBNull(1) ? 0 : reader.GetByte(1);
+        int status = reader == null ? 1 : reader.IsDBNull(1) ? 0 : reader.GetByte(1);
 
         // existing but deleted, so reactivate this one
         if (status == 0)
@@ -489,9 +489,11 @@ namespace Imaging.SQL
           AquariumCaptionList alist = new AquariumCaptionList();
           if (alist.Delete(this[count].ID))
           {
-            // When hidden captions are shown, the entry stays in the collection.
+            // When hidden captions are shown, the entry stays in the collection, hidden.
             if (!_includeHidden)
               this.RemoveAt(count);
+            else
+              this[count].Status = 0;
             return (true);
           }
           return (false);

@@ -137,7 +137,7 @@ namespace Imaging.SQL
         if (reader != null && reader.Read())
           lang.ID = reader.GetGuid(0).ToString();
 
-        int status = reader.IsDBNull(1) ? 0 : reader.GetByte(1);
+        int status = reader == null ? 1 : reader.IsDBNull(1) ? 0 : reader.GetByte(1);
 
         // existing but deleted, so reactivate this one
         if (status == 0)
@@ -566,9 +566,11 @@ namespace Imaging.SQL
           AquariumLanguageList alist = new AquariumLanguageList();
           if ( alist.Delete(this[i].ID) )
           {
-            // When hidden entries are shown, the entry stays in the collection.
+            // When hidden entries are shown, the entry stays in the collection, hidden.
             if ( !_includeHidden )
               this.RemoveAt(i);
+            else
+              this[i].Status = 0;
             return (true);
           }
           return (false);

@@ -89,6 +89,8 @@ namespace Imaging.SQL.Tests
             Assert.Equal(2, all.Count);
             Assert.True(all.AddCaption(_pres, "Early", "00:00:01"));
             Assert.Equal((byte)1, Status("AquariumCaptions", all["Early"].ID));
+            Assert.True(all.RemoveCaption(_pres, "Early"));
+            Assert.True(all.AddCaption(_pres, "Early", "00:00:01"));
 
             Assert.True(all.DeleteCaption(all["Intro"]));
             Assert.Equal(1, Db.Scalar("SELECT COUNT(*) FROM AquariumCaptions"));
@@ -156,6 +158,9 @@ namespace Imaging.SQL.Tests
             Assert.True(french.Reactivate());
             Assert.Equal((byte)1, Status("AquariumLanguages", french.ID));
 
+            Languages all = new Languages(true);
+            Assert.True(all.RemoveLanguage("Français"));
+            Assert.True(all.AddLanguage("Français"));
             Assert.True(new Languages(false).RemoveLanguage("Français"));
             Assert.False(Languages.AreLanguagesPresent());
         }
