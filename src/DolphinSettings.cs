@@ -78,7 +78,7 @@ namespace Imaging.SQL
         /// </summary>
         public static string FormatResourceString(string strResource)
         {
-            string result = "";
+            string result = null;
 
             // Splits on every backslash. For example, the stored text a\nb (a real backslash
             // followed by n) gives "a" and "nb", and the result is "a", a newline, "b". Every
@@ -88,10 +88,10 @@ namespace Imaging.SQL
             foreach(string s in subString)
             {
                 // The first segment comes before any backslash, so it is copied as it is. Later
-                // segments are escapes.
-                if (result.Length > 0)
+                // segments are escapes; an empty one (a trailing or doubled backslash) is kept.
+                if (result != null)
                 {
-                    char t = s[0];
+                    char t = s.Length > 0 ? s[0] : '\0';
 
                     switch (t) 
                     {
@@ -269,8 +269,8 @@ namespace Imaging.SQL
             // Each call on the wrapper is locked on its own. The search and the add are two
             // separate calls, so two threads can both add the same name.
             ArrayList sl = ArrayList.Synchronized(missingMedia);
-            // The name is added only when BinarySearch reports no match (a negative result).
-            if (sl.BinarySearch(media) < 0)
+            // The name is added only when the list does not hold it yet.
+            if (!sl.Contains(media))
             {
                 // We expect NOT to find a match                
                 sl.Add(media);
@@ -525,7 +525,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQLogoSize = "1.0";
-                    retVal = 11.0;
+                    retVal = 1.0;
                 }
                 return retVal;
             }
@@ -557,7 +557,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQGridRow0 = "0.0072";
-                    retVal = 11.0;
+                    retVal = 0.0072;
                 }
                 return retVal;
             }
@@ -587,7 +587,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQGridRow1 = "0.005";
-                    retVal = 11.0;
+                    retVal = 0.005;
                 }
                 return retVal;
             }
@@ -617,7 +617,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQGridRow2 = "0.0300";
-                    retVal = 11.0;
+                    retVal = 0.0300;
                 }
                 return retVal;
             }
@@ -647,7 +647,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQGridRow3 = "0.0578";
-                    retVal = 11.0;
+                    retVal = 0.0578;
                 }
                 return retVal;
             }
@@ -677,7 +677,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQGridColmn0 = "0.02";
-                    retVal = 11.0;
+                    retVal = 0.02;
                 }
                 return retVal;
             }
@@ -707,7 +707,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQGridColmn1 = "0.04";
-                    retVal = 11.0;
+                    retVal = 0.04;
                 }
                 return retVal;
             }
@@ -737,7 +737,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQGridColmn2 = "0.04";
-                    retVal = 11.0;
+                    retVal = 0.04;
                 }
                 return retVal;
             }
@@ -767,7 +767,7 @@ namespace Imaging.SQL
                 {
                     System.Console.WriteLine(exc.Message);
                     _AQStillsTimeout = "5.0";
-                    retVal = 1.0;
+                    retVal = 5.0;
                 }
                 return retVal;
             }
@@ -786,8 +786,7 @@ namespace Imaging.SQL
                 double retVal = 1.0;
                 if (_AQEndMovieDelay == null)
                 {
-                    // The default for a missing key is 2.0, while the text restored after a parse
-                    // failure below is "5.0".
+                    // The default for a missing key is 2.0.
                     _AQEndMovieDelay = m_INI.IniReadValue("Aquarium", "EndMovieDelay", "2.0");
                 }
                 try
@@ -797,8 +796,8 @@ namespace Imaging.SQL
                 catch (System.Exception exc)
                 {
                     System.Console.WriteLine(exc.Message);
-                    _AQEndMovieDelay = "5.0";
-                    retVal = 1.0;
+                    _AQEndMovieDelay = "2.0";
+                    retVal = 2.0;
                 }
                 return retVal;
             }

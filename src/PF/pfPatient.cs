@@ -40,6 +40,7 @@ namespace Imaging.SQL.PF
                 List<string> file = new List<string>();
                 while (!sr.EndOfStream)
                     file.Add(sr.ReadLine());
+                sr.Close();
 
                 // skip numbers
                 int row = 1;

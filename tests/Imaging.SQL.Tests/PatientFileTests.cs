@@ -53,6 +53,7 @@ namespace Imaging.SQL.Tests
             Assert.Equal(StandIn.Working + "\\P10001.I23", images.GetImage(2, 3).ImageFile);
             Assert.NotNull(images.GetImage("05"));
             Assert.Empty(p.Timepoints.GetTimepointAtIndex(0).Images);
+            using (new FileStream(Path.Combine(StandIn.Working, "P100.PF"), FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
 
         [Fact]

@@ -60,6 +60,7 @@ namespace Imaging.SQL.Tests
         {
             Assert.Equal("a\nb\r\"c'd", DolphinSettings.FormatResourceString(@"a\nb\r\""c\'d"));
             Assert.Equal(@"a\tb", DolphinSettings.FormatResourceString(@"a\tb"));
+            Assert.Equal(@"a\", DolphinSettings.FormatResourceString(@"a\"));
         }
 
         [Fact]
