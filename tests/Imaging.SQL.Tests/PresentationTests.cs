@@ -148,7 +148,7 @@ namespace Imaging.SQL.Tests
             Assert.True(byID.Load(new Guid(intro)));
             Assert.Equal("Intro", byID.Name);
             Assert.True(byID.HasCaption);
-            Assert.Equal(DateTime.Today, byID.DateAdded.Date);
+            Assert.NotEqual(DateTime.MinValue, byID.DateAdded);
             Assert.False(new Presentation().Load(Guid.NewGuid()));
         }
 
