@@ -115,9 +115,7 @@ namespace Imaging.SQL
                 // "All" with an empty ID is always first, and only when at least one row matched;
                 // with no match the list stays empty. Indexes given to Update and Delete count
                 // this entry.
-                string diagallname = "All";
-                Diagnosis diag = new Diagnosis("",diagallname,false);
-                _diagnosis.Add(diag);
+                _diagnosis.Add(new Diagnosis("", "All", false));
 
                 while (rs.Read())
                 {
@@ -346,9 +344,7 @@ namespace Imaging.SQL
             {
                 // As in the diagnosis list, "All" comes first and only when at least one row
                 // matched.
-                string treatname = "All";
-                Treatment treatall = new Treatment("",treatname,false);
-                _treatment.Add(treatall);
+                _treatment.Add(new Treatment("", "All", false));
 
                 while (rs.Read())
                 {

@@ -970,13 +970,11 @@ namespace Imaging.SQL
             {
                 if (_SQLInitialCatalog == null)
                 {
-                    _SQLInitialCatalog = "DolphinPlatform";
-                    string tempConnStr = string.Empty;
                     _SQLInitialCatalog = m_INI.IniReadValue("Environment", "DolInitialCatalog", "DolphinPlatform");
                                         
                     // A non-empty override connection string takes priority over
                     // DolInitialCatalog, but only if it names a database.
-                    tempConnStr = m_INI.IniReadValue("Environment", "OverrideConnectionString", "");
+                    string tempConnStr = m_INI.IniReadValue("Environment", "OverrideConnectionString", "");
                     if (tempConnStr != "")
                     {
                         // Example: "Server=x;Database=Foo;..." yields Foo. Keywords are compared

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Windows;
 
 namespace Imaging.SQL
 {
@@ -59,8 +58,6 @@ namespace Imaging.SQL
             aqpl.ShowHidden = _showHidden;
             if (aqpl.LoadInternalMedia())
             {
-                Application app = Application.Current;
-
                 for (int i = 0; i < aqpl.Presentations.Count; i++)
                 {
                     this.Add(aqpl.Presentations[i]);

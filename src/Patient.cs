@@ -91,10 +91,10 @@ namespace Imaging.SQL
             IniClass dfile = new IniClass("Dolphin.ini");
             if (dfile.IniReadValue("Environment", "UseDB", "0") == "1")
             {
-                return (Patient)new dbPatient(dolphinID);
+                return new dbPatient(dolphinID);
             }
             else
-                return (Patient)new PF.pfPatient(dolphinID);
+                return new PF.pfPatient(dolphinID);
         }
         /// <summary>
         /// Lookup by Guid exists only for the database store, so this returns null whenever UseDB
@@ -105,7 +105,7 @@ namespace Imaging.SQL
             IniClass dfile = new IniClass("Dolphin.ini");
             if (dfile.IniReadValue("Environment", "UseDB", "0") == "1")
             {
-                return (Patient)new dbPatient(id);
+                return new dbPatient(id);
             }
             return null;
         }

@@ -40,8 +40,8 @@ namespace Imaging.SQL
         /// </summary>
         private bool IsCredentialsValid = true;
 
-        // cache queries for image retrieval
         private static IniClass _ini = new IniClass("dolphin.ini");
+        // cache queries for image retrieval
         /// <summary>
         /// Static and shared across every instance, with no locking and no limit on its size; the
         /// key is the exact SQL text.
@@ -100,8 +100,7 @@ namespace Imaging.SQL
         public SqlConnection GetConnection(string connect)
         {
             
-            SqlConnection cTest = new SqlConnection(connect);            
-            return cTest;
+            return new SqlConnection(connect);
         }
                
         /// <summary>
@@ -191,11 +190,10 @@ namespace Imaging.SQL
         {
             DataSet ds = null;
             DataTableReader r = null;
-            bool cacheResults = cachedResult;
 
             // A cache hit returns a new reader over the stored DataSet without contacting the
             // server.
-            if (cacheResults && _queries.TryGetValue(sql, out ds))
+            if (cachedResult && _queries.TryGetValue(sql, out ds))
             {
                 if (ds.Tables != null && ds.Tables.Count > 0)
                     r = ds.CreateDataReader();
@@ -459,7 +457,6 @@ namespace Imaging.SQL
                     int error = WNetGetConnection(originalPath.Substring(0, 2), sb, ref size);
                     if (error == 0)
                     {
-                        DirectoryInfo dir = new DirectoryInfo(originalPath);
                         string path = Path.GetFullPath(originalPath)
                             .Substring(Path.GetPathRoot(originalPath).Length);
                         return Path.Combine(sb.ToString().TrimEnd(), path);
