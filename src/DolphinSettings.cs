@@ -919,8 +919,8 @@ namespace Imaging.SQL
                 if (!_AQAlphabetizePlaylistsRead)
                 {
                     _AQAlphabetizePlaylistsRead = true;
-                    string showlogo = m_INI.IniReadValue("Aquarium", "AlphabetizePlaylists", "false");
-                    if (showlogo == "true")
+                    string alphabetize = m_INI.IniReadValue("Aquarium", "AlphabetizePlaylists", "false");
+                    if (alphabetize == "true")
                         _AQAlphabetizePlaylists = true;
                     else
                         _AQAlphabetizePlaylists = false;
@@ -1018,8 +1018,8 @@ namespace Imaging.SQL
                 if (!_AQExpandPlaylistsVisibleread)
                 {
                     _AQExpandPlaylistsVisibleread = true;
-                    string showlogo = m_INI.IniReadValue("Aquarium", "ExpandPlaylistsVisible", "true");
-                    if (showlogo == "true")
+                    string expandPlaylists = m_INI.IniReadValue("Aquarium", "ExpandPlaylistsVisible", "true");
+                    if (expandPlaylists == "true")
                         _AQExpandPlaylistsVisible = true;
                     else
                         _AQExpandPlaylistsVisible = false;
@@ -1057,8 +1057,8 @@ namespace Imaging.SQL
                 if (!_AQExpandDiagVisibleread)
                 {
                     _AQExpandDiagVisibleread = true;
-                    string showlogo = m_INI.IniReadValue("Aquarium", "ExpandDiagVisible", "true");
-                    if (showlogo == "true")
+                    string expandDiag = m_INI.IniReadValue("Aquarium", "ExpandDiagVisible", "true");
+                    if (expandDiag == "true")
                         _AQExpandDiagVisible = true;
                     else
                         _AQExpandDiagVisible = false;
@@ -1070,16 +1070,16 @@ namespace Imaging.SQL
             {
                 _AQExpandDiagVisible = value;
                 _AQExpandDiagVisibleread = true;
-                String bExpandPlaylists;
+                String bExpandDiag;
                 if (_AQExpandDiagVisible)
                 {
-                    bExpandPlaylists = "true";
+                    bExpandDiag = "true";
                 }
                 else
                 {
-                    bExpandPlaylists = "false";
+                    bExpandDiag = "false";
                 }
-                m_INI.IniWriteValue("Aquarium", "ExpandDiagVisible", bExpandPlaylists, false);
+                m_INI.IniWriteValue("Aquarium", "ExpandDiagVisible", bExpandDiag, false);
 
 
             }
@@ -1096,8 +1096,8 @@ namespace Imaging.SQL
                 if (!_AQExpandTreatVisibleread)
                 {
                     _AQExpandTreatVisibleread = true;
-                    string showlogo = m_INI.IniReadValue("Aquarium", "ExpandTreatVisible", "true");
-                    if (showlogo == "true")
+                    string expandTreat = m_INI.IniReadValue("Aquarium", "ExpandTreatVisible", "true");
+                    if (expandTreat == "true")
                         _AQExpandTreatVisible = true;
                     else
                         _AQExpandTreatVisible = false;
