@@ -254,7 +254,7 @@ namespace Imaging.SQL
         {
             // Filter equal to "All", which is the name of the first list entry, means no diagnosis
             // filter.
-            string filter = "All";
+            string All = "All";
             _treatment.Clear();
             string sql = "SELECT treatID, treatName" + DolphinSettings.GetLocaleColumnID() + ", treatExternal, treatName treatName_english FROM AquariumTreatment ";
             if (_treatID != "")
@@ -272,7 +272,7 @@ namespace Imaging.SQL
             else
             {
                 string tempfilter = "";
-                if (_filter != "" && _filter != filter)
+                if (_filter != "" && _filter != All)
                 {
                     // This is an exact match on the localized diagnosis name, not a LIKE.
                     tempfilter = " treatID IN (SELECT treatID FROM AquariumDiagTreatment WHERE diagID IN (SELECT diagID FROM AquariumDiagnosis WHERE diagName" + DolphinSettings.GetLocaleColumnID() + " = N'" + EscapeLiteral(_filter) + "'))";
@@ -326,7 +326,7 @@ namespace Imaging.SQL
                         tempfilter += " (treatID IN (SELECT treatID FROM AquariumTreatPresentation WHERE presID IN (SELECT API.presID FROM AquariumPlaylistItems API JOIN AquariumPresentation AP ON API.presID = AP.presID WHERE playlistID = " + sqlGUID(_playlistID) + (this.IsSurgeryOnly ? " AND (presSurgeryOnly = 1 OR presExternal <> 0) " :"")+")";
                     // Inside the playlist clause the diagnosis filter is applied to presentations
                     // as well as to the treatment filter built above.
-                    if (_filter != "" && _filter != filter)
+                    if (_filter != "" && _filter != All)
                     {
                         tempfilter += "AND " + (recently ? "AP.presID" : "presID") + " IN (SELECT presID FROM AquariumDiagPresentation WHERE diagID IN (SELECT diagID FROM AquariumDiagnosis WHERE diagName" + DolphinSettings.GetLocaleColumnID() + " = N'" + EscapeLiteral(_filter) + "'))))";
                     }

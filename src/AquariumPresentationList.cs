@@ -244,12 +244,12 @@ namespace Imaging.SQL
 
         /// <summary>
         /// whereClause is a complete clause that starts with "WHERE", or it is empty. The generated
-        /// conditions are ANDed to it in parentheses. includeHidden set to true adds filters that
-        /// exclude hidden and Dolphin-image rows; the name suggests the opposite. Returns false
+        /// conditions are ANDed to it in parentheses. excludeHidden set to true adds filters that
+        /// exclude hidden and Dolphin-image rows. Returns false
         /// only when the library script for a Recently Played playlist cannot be read. An empty
         /// result set still returns true with an empty list.
         /// </summary>
-        private Boolean Load(String whereClause, Boolean includeHidden = true)
+        private Boolean Load(String whereClause, Boolean excludeHidden = true)
         {
             String All = "All";
             this._presentation.Clear();
@@ -429,7 +429,7 @@ namespace Imaging.SQL
                     ", AP.presMovieFile, AP.presThumbFile, AP.presImageFile, AP.presIndex, AP.presExternal, AP.presManufacturer, AP.presWebLink, AP.presHidden, AP.presTimepoint, AP.presDolphinImageType, AP.presDolphinImage, AP.presDolphinImageTypeNum, AP.presHasSound, AP.presDuration, AP.presIsEdited, AP.presEditStart, AP.presEditEnd, AP.presIsFavorite, AP.langID, AP.presDateAdded, AP.presHasCaption, AP.presDescription presDescription_english, AP.presKeywords presKeywords_english";
                 fromContent = " FROM AquariumPresentation AP";
                 orderContent = " ORDER BY presDescription" + DolphinSettings.GetLocaleColumnID() + " ";
-                if (includeHidden)
+                if (excludeHidden)
                     whereContent = "AP.presHidden <> 1 AND AP.presDolphinImage <> 1" + (this.IsSurgeryOnly ? " AND (AP.presSurgeryOnly = 1 OR AP.presExternal <> 0) " : "");
                 else if (this.IsSurgeryOnly)
                     whereContent = "(AP.presSurgeryOnly = 1 OR AP.presExternal <> 0)";
@@ -631,11 +631,11 @@ namespace Imaging.SQL
                         string plitemPresID = recordset.IsDBNull(28) ? "" : recordset.GetGuid(28).ToString();
                         string plitemFilename = recordset.IsDBNull(29) ? "" : recordset.GetString(29);
                         string plitemLangID = recordset.IsDBNull(30) ? "" : recordset.GetGuid(30).ToString();
-                        bool plitemIstedited = !recordset.IsDBNull(31) && recordset.GetByte(31) != 0;
+                        bool plitemIsEdited = !recordset.IsDBNull(31) && recordset.GetByte(31) != 0;
                         long plitemStart = recordset.IsDBNull(32) ? -1 : recordset.GetInt64(32);
                         long plitemEnd = recordset.IsDBNull(33) ? -1 : recordset.GetInt64(33);
 
-                        pli = new dbAquariumPlaylistItem(recordset.GetGuid(24).ToString(), plitemPlaylistID, plitemDesc, plitemKeywords, plitemindex, plitemPresID, plitemFilename, plitemLangID, plitemIstedited, plitemStart, plitemEnd);
+                        pli = new dbAquariumPlaylistItem(recordset.GetGuid(24).ToString(), plitemPlaylistID, plitemDesc, plitemKeywords, plitemindex, plitemPresID, plitemFilename, plitemLangID, plitemIsEdited, plitemStart, plitemEnd);
                     }
 
                     #endregion

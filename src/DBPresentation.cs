@@ -800,24 +800,24 @@ namespace Imaging.SQL
         /// </summary>
         public bool SaveInAllPlayLists()
         {
-            dbAquariumPlaylistItems tempat = new dbAquariumPlaylistItems("WHERE API.presID = " + sql.sqlGUID( _id.ToString()), "");
-            for (int i = 0; i < tempat.Rows.Count; ++i)
+            dbAquariumPlaylistItems playlistItems = new dbAquariumPlaylistItems("WHERE API.presID = " + sql.sqlGUID( _id.ToString()), "");
+            for (int i = 0; i < playlistItems.Rows.Count; ++i)
             {
-                dbAquariumPlaylistItem ch = tempat.Rows[i];
+                dbAquariumPlaylistItem item = playlistItems.Rows[i];
                 bool bNeedsUpdate = false;
-                if (ch.Description.CompareTo(_description) != 0)
+                if (item.Description.CompareTo(_description) != 0)
                 {
-                    ch.Description = _description;
+                    item.Description = _description;
                     bNeedsUpdate = true;
                 }
-                if (ch.Keywords.CompareTo(_keywords) != 0)
+                if (item.Keywords.CompareTo(_keywords) != 0)
                 {
-                    ch.Keywords = _keywords;
+                    item.Keywords = _keywords;
                     bNeedsUpdate = true;
                 }
 
                 if (bNeedsUpdate)
-                    tempat.Update(i, ch);
+                    playlistItems.Update(i, item);
             }
 
             return true;

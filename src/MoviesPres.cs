@@ -221,10 +221,10 @@ namespace Imaging.SQL
 
         protected object snAdd(object data)
         {
-            Presentation user = data as Presentation;
-            if (user != null)
+            Presentation presentation = data as Presentation;
+            if (presentation != null)
             {
-                this.Add(user);
+                this.Add(presentation);
             }
 
             return null;

@@ -85,16 +85,16 @@ namespace Imaging.SQL
         {
             this.Clear();
 
-            AquariumTreatmentList aqdgl = new AquariumTreatmentList();
-            aqdgl.Filter = _filter;
-            aqdgl.Search = _search;
-            aqdgl.IsSearching = bSearching;
-            aqdgl.PlaylistID = _playlistID;
-            if (aqdgl.Load())
+            AquariumTreatmentList aqtl = new AquariumTreatmentList();
+            aqtl.Filter = _filter;
+            aqtl.Search = _search;
+            aqtl.IsSearching = bSearching;
+            aqtl.PlaylistID = _playlistID;
+            if (aqtl.Load())
             {
-                for (int i = 0; i < aqdgl.Treatments.Count; i++)
+                for (int i = 0; i < aqtl.Treatments.Count; i++)
                 {
-                    this.Add(aqdgl.Treatments[i]);
+                    this.Add(aqtl.Treatments[i]);
                 }
             }
         }

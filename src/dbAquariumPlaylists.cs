@@ -95,7 +95,7 @@ namespace Imaging.SQL
             }
             set
             {
-                String value_Renamed = "";
+                String libraryName = "";
 
                 // An index outside the enum range leaves the stored name empty.
                 if (value >= 0 && value < strLibraries.Count)
@@ -104,13 +104,13 @@ namespace Imaging.SQL
                     {
                         if ((int)pair.Key == value)
                         {
-                            value_Renamed = pair.Value;
+                            libraryName = pair.Value;
                             break;
                         }
                     }
                 }
 
-                dbApplicationOption newOption = new dbApplicationOption("", "AQDefaultLib", value_Renamed, 1, "Aquarium Default Library Name");
+                dbApplicationOption newOption = new dbApplicationOption("", "AQDefaultLib", libraryName, 1, "Aquarium Default Library Name");
 
                 dbApplicationOptions rs = new dbApplicationOptions("WHERE aoKey = 'AQDefaultLib'", "");
                 if (rs != null && rs.Rows != null && rs.Rows.Count > 0)
@@ -118,7 +118,7 @@ namespace Imaging.SQL
                     // Setting the library already cached as default writes an empty value, so a
                     // repeated set clears the default. This depends on the getter having run first
                     // to fill the cache.
-                    if (_defaultLibraryId.Length > 0 && value_Renamed == _defaultLibraryId)
+                    if (_defaultLibraryId.Length > 0 && libraryName == _defaultLibraryId)
                         newOption.Value = "";
 
                     rs.Update(0, newOption);

@@ -11,14 +11,14 @@ namespace Imaging.SQL
     {
         internal static dbConnection sql = new dbConnection();
 
-        private const string Columns = "SELECT patID, patOtherID, patFirstName, patLastName, patPhone1, patPhone2, patNotes, patBirthdate, patGender, patNorm FROM Patients ";
+        private const string SelectPatient = "SELECT patID, patOtherID, patFirstName, patLastName, patPhone1, patPhone2, patNotes, patBirthdate, patGender, patNorm FROM Patients ";
 
         public dbPatient(string dolphinID)
         {
             _dolphinID = dolphinID;
             dbQueryParameters parameters = new dbQueryParameters();
             parameters.Add("@id", SqlDbType.NVarChar, dolphinID);
-            Load(Columns + "WHERE patOtherID = @id", parameters);
+            Load(SelectPatient + "WHERE patOtherID = @id", parameters);
         }
 
         public dbPatient(Guid id)
@@ -26,7 +26,7 @@ namespace Imaging.SQL
             _id = id;
             dbQueryParameters parameters = new dbQueryParameters();
             parameters.Add("@id", SqlDbType.UniqueIdentifier, id);
-            Load(Columns + "WHERE patID = @id", parameters);
+            Load(SelectPatient + "WHERE patID = @id", parameters);
         }
 
         private void Load(string query, dbQueryParameters parameters)
